@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace BuildsKeyWordSearchTool
+{
+    /// <summary>
+    /// Loads every search list from the inputs folder next to the executable. A missing text file
+    /// leaves that list empty.
+    /// </summary>
+    internal class SearchCriteriaClass
+    {
+        private string _keywordFile = Path.Combine(_currentWorkingDir,@"inputs\keywords.txt");
+        private string _exclusionsFile = Path.Combine(_currentWorkingDir, @"inputs\exclusions.txt");
+        private string _debugMarkers = Path.Combine(_currentWorkingDir, @"inputs\DebugMarkers.xml");
+        private string _debugLineMarkers = Path.Combine(_currentWorkingDir, @"inputs\debuglinemarkers.txt");
+        private string _stringExclusions = Path.Combine(_currentWorkingDir, @"inputs\containsexclusions.xml");
+        private string _extensionExclusions = Path.Combine(_currentWorkingDir, @"inputs\extensionExclusions.txt");
+
+        private string _resourceFile = Path.Combine(_currentWorkingDir, @"inputs\resourcetypes.txt");
+
+        /// <summary>
+        /// Static initialisers run before instance field initialisers, so this is already set when
+        /// the paths above are built.
+        /// </summary>
+        private static readonly string _currentWorkingDir = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+
+        internal List<string> Keywords { get; set; }
+
+        internal List<string> Exclusions { get; set; }
+
+        internal List<string> ExtensionExclusions { get; set; }
+        internal List<string> Whitelist { get; set; }
+
+        internal List<string> ResourceList { get; set; }
+
+        /// <summary>
+        /// Starts at 1000 so that the first keyword always lowers it. With no keywords loaded it
+        /// stays at 1000.
+        /// </summary>
+        private int _minKeywordLength = 1000;
+        internal int MinKeywordLength
+        {
+            get { return _minKeywordLength; }
+        }
+
+        private List<string> _srcExtensions = new List<string>() { ".sc", ".sch", ".cpp", ".h" };
+        internal List<string> SrcExtensions
+        {
+            get { return _srcExtensions; }
+        }
+
+        internal DebugMarkers DebugStartMarkers { get; set; }
+
+        internal List<string> DebugLineMarkers { get; set; }
+
+        internal StringExclusionDefinitions StringExclusions { get; set; }
+
+        internal SearchCriteriaClass()
+        {
+            Keywords = new List<string>();
+            Exclusions = new List<string>();
+            Whitelist = new List<string>();
+            ResourceList = new List<string>();
+            DebugLineMarkers = new List<string>();
+            ExtensionExclusions = new List<string>();
+            SetUpCriteria();
+        }
+
+        /// <summary>
+        /// LoadExtensionExclusions is not called here, so ExtensionExclusions stays empty.
+        /// </summary>
+        private void SetUpCriteria()
+        {
+            LoadKeywordFile();
+
+            LoadDebugMarkersFile();
+
+            LoadStringExclusionFile();
+
+            LoadDebugLineMarkers();
+
+            LoadExclusions();
+
+            LoadResourceFile();
+        }
+
+        private void LoadKeywordFile()
+        {
+            if (!string.IsNullOrWhiteSpace(BuildsKeyWordSearchToolApp.Current.CommandOpts.KeywordFile))
+            {
+                _keywordFile = BuildsKeyWordSearchToolApp.Current.CommandOpts.KeywordFile;
+            }
+                
+            if (File.Exists(_keywordFile))
+            {
+                var tempKeywords = GetFileLines(_keywordFile);
+                Keywords = tempKeywords;
+                foreach (string keyword in Keywords)
+                {
+                    if (keyword.Length < _minKeywordLength)
+                        _minKeywordLength = keyword.Length;
+                }
+            }
+        }
+
+        private void LoadDebugMarkersFile()
+        {
+            DebugStartMarkers = DebugMarkersParser.ParseXml(_debugMarkers);
+        }
+
+        private void LoadStringExclusionFile()
+        {
+            StringExclusions = StringExclusionsParser.ParseXml(_stringExclusions);
+        }
+
+        private void LoadExclusions()
+        {
+            if (File.Exists(_exclusionsFile))
+            {
+                var tempExcl = GetFileLines(_exclusionsFile);
+                Exclusions = tempExcl;
+            }
+        }
+        private void LoadDebugLineMarkers()
+        {
+            if (File.Exists(_debugLineMarkers))
+            {
+                // Lines starting with a hash are kept for this list, because a hash can be part of
+                // a marker.
+                var debugMarkers = GetFileLines(_debugLineMarkers, true);
+                DebugLineMarkers = debugMarkers;
+            }
+        }
+
+        private void LoadExtensionExclusions()
+        {
+            if (File.Exists(_extensionExclusions))
+            {
+                ExtensionExclusions = GetFileLines(_extensionExclusions);
+            }
+        }
+
+        private void LoadResourceFile()
+        {
+            if (File.Exists(_resourceFile))
+            {
+                var tempRes = GetFileLines(_resourceFile);
+                ResourceList = tempRes;
+            }
+        }
+
+        /// <summary>
+        /// Lines that are blank or start with a hash (unless allowHash is set) are dropped. The
+        /// rest are trimmed and lower-cased, so all matching against these lists expects lower-case
+        /// input.
+        /// </summary>
+        List<string> GetFileLines(string file, Boolean allowHash = false)
+        {
+            var initList = File.ReadAllLines(file);
+            if (!allowHash)
+                return initList.Where(s => !string.IsNullOrWhiteSpace(s) && !s.StartsWith("#")).Select(s => s.Trim().ToLower()).ToList();
+            else
+                return initList.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim().ToLower()).ToList();
+        }
+    }
+}
