@@ -510,11 +510,13 @@ namespace BuildsKeyWordSearchTool
         }
 
         /// <summary>
-        /// Queues extraction jobs for all the packfiles in the given folder
+        /// Queues extraction jobs for all the packfiles in the given folder, if it exists
         /// </summary>
         /// <param name="directory"></param>
         internal void GetNewPackTypes(string directory)
         {
+            if (!Directory.Exists(directory))
+                return;
             string[] allFiles = Directory.GetFiles(directory, "*.*", SearchOption.AllDirectories);
             //find all the packfiles we need to extract
             foreach (string file in allFiles)
