@@ -91,11 +91,9 @@ namespace BuildsKeyWordSearchTool
                 "Denotes that this is a search of existing extracted file and deleted them after searching"
                 ));
 
-            // Registered with ArgType.None, yet CommandOptionsClass reads a value for this option;
-            // any value it yields comes from the argument provider, not from this registration.
             base.RegisterCommandlineArg(new LongOption(
                 Commands.KeywordFileArg,
-                LongOption.ArgType.None,
+                LongOption.ArgType.Required,
                 "Override default keyword file with passed one"
                 ));
 

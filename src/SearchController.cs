@@ -390,7 +390,7 @@ namespace BuildsKeyWordSearchTool
                 if (!BuildsKeyWordSearchToolApp.Current.CommandOpts.NoMatchPaths)
                     matches = _criteria.Keywords.Where(k => suppressedFile.Contains(k)).ToList();
                 else
-                    matches = _criteria.Keywords.Where(k => suppressedFile.Split('\\').Last().Contains(k)).ToList();
+                    matches = _criteria.Keywords.Where(k => suppressedFile.Split('/').Last().Contains(k)).ToList();
 
                 matches.Sort();
 

@@ -70,7 +70,7 @@ namespace BuildsKeyWordSearchTool
         }
 
         /// <summary>
-        /// LoadExtensionExclusions is not called here, so ExtensionExclusions stays empty.
+        /// Loads every list; a missing file leaves its list as the constructor set it.
         /// </summary>
         private void SetUpCriteria()
         {
@@ -83,6 +83,8 @@ namespace BuildsKeyWordSearchTool
             LoadDebugLineMarkers();
 
             LoadExclusions();
+
+            LoadExtensionExclusions();
 
             LoadResourceFile();
         }
