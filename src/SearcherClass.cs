@@ -45,6 +45,9 @@ namespace BuildsKeyWordSearchTool
             bool isSource = criteria.SrcExtensions.Contains(Path.GetExtension(curJob.filename));
             List<DebugMarker> debugMarkers = criteria.DebugStartMarkers.FileDebugMarkers ?? new List<DebugMarker>();
             List<StringExclusion> stringExclusions = criteria.StringExclusions.StringExclusions ?? new List<StringExclusion>();
+            // Each keyword's exclusion strings, lower-cased once for the whole file.
+            Dictionary<string, List<string>> keywordExclusions = criteria.Keywords.Distinct().ToDictionary(k => k,
+                k => stringExclusions.Where(e => e.name.ToLower() == k).SelectMany(e => e.exclusions).Select(e => e.ToLower()).ToList());
             string endMarker = null;
             int lineNumber = 0;
 
@@ -85,9 +88,9 @@ namespace BuildsKeyWordSearchTool
                     // The keyword's exclusion strings are taken out of the line before it is
                     // looked for, so "latest" is no hit for "test".
                     string searchLine = line;
-                    foreach (string exclusion in stringExclusions.Where(e => e.name.ToLower() == keyword).SelectMany(e => e.exclusions))
+                    foreach (string exclusion in keywordExclusions[keyword])
                     {
-                        searchLine = searchLine.Replace(exclusion.ToLower(), "");
+                        searchLine = searchLine.Replace(exclusion, "");
                     }
                     if (searchLine.Contains(keyword))
                     {
