@@ -151,11 +151,9 @@ namespace BuildsKeyWordSearchTool
                 "Flag to enable extraction of clip files"
                 ));
 
-            // Also registered without a value, while CommandOptionsClass compares its value to
-            // "True" to tell a bare flag from one carrying a folder name.
             base.RegisterCommandlineArg(new LongOption(
                 Commands.AmbiguousLocation,
-                LongOption.ArgType.None,
+                LongOption.ArgType.Optional,
                 "Flag to remove dev/dev_live from output"
                 ));
         }

@@ -6,7 +6,8 @@ namespace RSG.Base.OS
         public enum ArgType
         {
             None,
-            Required
+            Required,
+            Optional
         }
 
         public LongOption(string name, ArgType argType, string description)

@@ -34,8 +34,8 @@ namespace RSG.Editor.Controls
         protected abstract int ConsoleMain();
 
         /// <summary>
-        /// Parses "--name", "--name=value" and, for a Required option, "--name value"; a bare
-        /// option's value is true. A bad command line or an exception out of ConsoleMain is logged
+        /// Parses "--name", "--name=value" for a Required or Optional option and, for a Required
+        /// option, "--name value"; a bare option's value is true. A bad command line or an exception out of ConsoleMain is logged
         /// and gives 1.
         /// </summary>
         public int Run(string[] args)
@@ -49,6 +49,11 @@ namespace RSG.Editor.Controls
                 if (name == null || !_options.TryGetValue(name, out option))
                 {
                     _log.Error("Unknown argument: " + arg);
+                    return 1;
+                }
+                if (equals >= 0 && option.Type == LongOption.ArgType.None)
+                {
+                    _log.Error("Option --" + name + " takes no value");
                     return 1;
                 }
                 if (equals >= 0)
