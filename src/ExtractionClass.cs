@@ -33,15 +33,17 @@ namespace BuildsKeyWordSearchTool
 
             while(IsComplete == false)
             {
-                ExtractJobClass curJob = BuildsKeyWordSearchToolApp.Current.SearchController.GetExtractJob();
+                ExtractJobClass curJob;
+                // A job is taken and the state set under the controller's lock, which its completion
+                // check also holds, so a job just taken is never seen as IDLE.
+                lock (BuildsKeyWordSearchToolApp.Current.SearchController)
+                {
+                    curJob = BuildsKeyWordSearchToolApp.Current.SearchController.GetExtractJob();
+                    CurState = (curJob != null) ? ExtractState.WORKING : ExtractState.IDLE;
+                }
                 if(curJob != null)
                 {
-                    CurState = ExtractState.WORKING;
                     Extract(curJob);
-                }
-                else
-                {
-                    CurState = ExtractState.IDLE;
                 }
             }
         }
@@ -99,6 +101,7 @@ namespace BuildsKeyWordSearchTool
                 {
                     failed = true;
                 }
+                proc.Dispose();
             }
             if(failed)
             {

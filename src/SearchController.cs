@@ -183,9 +183,14 @@ namespace BuildsKeyWordSearchTool
             //Check for completion
             while (true)
             {
-                // Completion is detected when no worker reports WORKING. A worker that has not yet
-                // picked up its first job could make this end early.
-                var Statuses = _extractionThreads.Select(e => e.Extractor.CurState == ExtractState.WORKING).ToList();
+                // Completion is detected when no worker reports WORKING. A worker that has not run
+                // yet reads WORKING, and the states are read under the lock that workers take a job
+                // under, so a job just taken is not missed.
+                List<bool> Statuses;
+                lock (this)
+                {
+                    Statuses = _extractionThreads.Select(e => e.Extractor.CurState == ExtractState.WORKING).ToList();
+                }
                 bool Result = Statuses.Any(w => w == true);
                 int NumberOfTheads = 0;
 
