@@ -13,9 +13,7 @@ namespace BuildsKeyWordSearchTool
         internal static string SuppressFilePath(string filePath)
         {
             var supressionString = Path.Combine(BuildsKeyWordSearchToolApp.Current.CommandOpts.Paths, "temp_extract").Replace('\\','/');
-            // Only '/' is escaped, so other regex characters in the search path are taken as regex
-            // syntax.
-            var newstring = (BuildsKeyWordSearchToolApp.Current.CommandOpts.NoSupressExtractionPath) ? filePath : Regex.Replace(filePath, supressionString.Replace("/", "\\/"), "root...");
+            var newstring = (BuildsKeyWordSearchToolApp.Current.CommandOpts.NoSupressExtractionPath) ? filePath : Regex.Replace(filePath, Regex.Escape(supressionString), "root...");
             var newostring = Regex.Replace(newstring, @"\/[0-9]{2}-[0-9]{2}-[0-9]{2}_", "/..._");
             return newostring;
         }
