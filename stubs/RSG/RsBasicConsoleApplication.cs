@@ -35,8 +35,8 @@ namespace RSG.Editor.Controls
 
         /// <summary>
         /// Parses "--name", "--name=value" for a Required or Optional option and, for a Required
-        /// option, "--name value"; a bare option's value is true. A bad command line or an exception out of ConsoleMain is logged
-        /// and gives 1.
+        /// option, "--name value"; a bare option's value is true. A bad command line or an
+        /// exception out of ConsoleMain is logged and gives 1.
         /// </summary>
         public int Run(string[] args)
         {
