@@ -10,7 +10,7 @@ namespace BuildsKeyWordSearchTool
 {
     internal static class ResultWriter
     {
-        private static readonly string _currentWorkingDir = (Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName);
+        private static readonly string _executableDir = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
         /// <summary>
         /// Sorts, formats and writes one result file under results next to the executable,
         /// overwriting any earlier file of the same name.
@@ -25,9 +25,9 @@ namespace BuildsKeyWordSearchTool
                 curResults.OrderBy(c => string.Join(",",c.keywords)).ThenBy(c => c.FileName).ToList() :
                 curResults.OrderBy(c => c.FileName).ToList();
 
-            if (!Directory.Exists(Path.Combine(_currentWorkingDir, "results")))
+            if (!Directory.Exists(Path.Combine(_executableDir, "results")))
             {
-                Directory.CreateDirectory(Path.Combine(_currentWorkingDir, "results"));
+                Directory.CreateDirectory(Path.Combine(_executableDir, "results"));
             }
             LogController.WriteInfo("Writing Results File");
             Console.Write(new string('-', 50));
@@ -40,14 +40,14 @@ namespace BuildsKeyWordSearchTool
             var textPath = ResultsPath + format;
 
             // ResultsPath may hold subfolders, so its parent folder is created before writing.
-            var directory = Path.GetDirectoryName(Path.Combine(_currentWorkingDir, "results\\" + textPath));
+            var directory = Path.GetDirectoryName(Path.Combine(_executableDir, "results\\" + textPath));
             if (!Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
 
             }
             // UTF-8 without a BOM so the file starts straight with text.
-            using (StreamWriter sw = new StreamWriter(Path.Combine(_currentWorkingDir, "results\\" + textPath), false, new UTF8Encoding(false)))
+            using (StreamWriter sw = new StreamWriter(Path.Combine(_executableDir, "results\\" + textPath), false, new UTF8Encoding(false)))
             {
                 foreach (var res in newResults)
                 {

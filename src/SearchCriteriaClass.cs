@@ -12,20 +12,20 @@ namespace BuildsKeyWordSearchTool
     /// </summary>
     internal class SearchCriteriaClass
     {
-        private string _keywordFile = Path.Combine(_currentWorkingDir,@"inputs\keywords.txt");
-        private string _exclusionsFile = Path.Combine(_currentWorkingDir, @"inputs\exclusions.txt");
-        private string _debugMarkers = Path.Combine(_currentWorkingDir, @"inputs\DebugMarkers.xml");
-        private string _debugLineMarkers = Path.Combine(_currentWorkingDir, @"inputs\debuglinemarkers.txt");
-        private string _stringExclusions = Path.Combine(_currentWorkingDir, @"inputs\containsexclusions.xml");
-        private string _extensionExclusions = Path.Combine(_currentWorkingDir, @"inputs\extensionExclusions.txt");
+        private string _keywordFile = Path.Combine(_executableDir,@"inputs\keywords.txt");
+        private string _exclusionsFile = Path.Combine(_executableDir, @"inputs\exclusions.txt");
+        private string _debugMarkersFile = Path.Combine(_executableDir, @"inputs\DebugMarkers.xml");
+        private string _debugLineMarkersFile = Path.Combine(_executableDir, @"inputs\debuglinemarkers.txt");
+        private string _stringExclusionsFile = Path.Combine(_executableDir, @"inputs\containsexclusions.xml");
+        private string _extensionExclusionsFile = Path.Combine(_executableDir, @"inputs\extensionExclusions.txt");
 
-        private string _resourceFile = Path.Combine(_currentWorkingDir, @"inputs\resourcetypes.txt");
+        private string _resourceFile = Path.Combine(_executableDir, @"inputs\resourcetypes.txt");
 
         /// <summary>
         /// Static initialisers run before instance field initialisers, so this is already set when
         /// the paths above are built.
         /// </summary>
-        private static readonly string _currentWorkingDir = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+        private static readonly string _executableDir = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
 
         internal List<string> Keywords { get; set; }
 
@@ -98,8 +98,7 @@ namespace BuildsKeyWordSearchTool
                 
             if (File.Exists(_keywordFile))
             {
-                var tempKeywords = GetFileLines(_keywordFile);
-                Keywords = tempKeywords;
+                Keywords = GetFileLines(_keywordFile);
                 foreach (string keyword in Keywords)
                 {
                     if (keyword.Length < _minKeywordLength)
@@ -110,38 +109,36 @@ namespace BuildsKeyWordSearchTool
 
         private void LoadDebugMarkersFile()
         {
-            DebugStartMarkers = DebugMarkersParser.ParseXml(_debugMarkers);
+            DebugStartMarkers = DebugMarkersParser.ParseXml(_debugMarkersFile);
         }
 
         private void LoadStringExclusionFile()
         {
-            StringExclusions = StringExclusionsParser.ParseXml(_stringExclusions);
+            StringExclusions = StringExclusionsParser.ParseXml(_stringExclusionsFile);
         }
 
         private void LoadExclusions()
         {
             if (File.Exists(_exclusionsFile))
             {
-                var tempExcl = GetFileLines(_exclusionsFile);
-                Exclusions = tempExcl;
+                Exclusions = GetFileLines(_exclusionsFile);
             }
         }
         private void LoadDebugLineMarkers()
         {
-            if (File.Exists(_debugLineMarkers))
+            if (File.Exists(_debugLineMarkersFile))
             {
                 // Lines starting with a hash are kept for this list, because a hash can be part of
                 // a marker.
-                var debugMarkers = GetFileLines(_debugLineMarkers, true);
-                DebugLineMarkers = debugMarkers;
+                DebugLineMarkers = GetFileLines(_debugLineMarkersFile, true);
             }
         }
 
         private void LoadExtensionExclusions()
         {
-            if (File.Exists(_extensionExclusions))
+            if (File.Exists(_extensionExclusionsFile))
             {
-                ExtensionExclusions = GetFileLines(_extensionExclusions);
+                ExtensionExclusions = GetFileLines(_extensionExclusionsFile);
             }
         }
 
@@ -149,8 +146,7 @@ namespace BuildsKeyWordSearchTool
         {
             if (File.Exists(_resourceFile))
             {
-                var tempRes = GetFileLines(_resourceFile);
-                ResourceList = tempRes;
+                ResourceList = GetFileLines(_resourceFile);
             }
         }
 
