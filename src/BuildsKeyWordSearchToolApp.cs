@@ -98,7 +98,7 @@ namespace BuildsKeyWordSearchTool
                 ));
 
             base.RegisterCommandlineArg(new LongOption(
-                Commands.MatchPathsArg,
+                Commands.NoMatchPathsArg,
                 LongOption.ArgType.None,
                 "Flag to disable matching hits in file paths"
                 ));

@@ -152,9 +152,7 @@ namespace BuildsKeyWordSearchTool
                 this._searchFileNames = true;
             }
 
-            // The option name reads as "nomatchpaths" and the flag is stored inverted: present
-            // means paths are not matched.
-            if (commandLineArgs.ContainsOption(Commands.MatchPathsArg))
+            if (commandLineArgs.ContainsOption(Commands.NoMatchPathsArg))
             {
                 this._noMatchPaths = true;
             }

@@ -27,7 +27,7 @@ namespace BuildsKeyWordSearchTool
     {
         internal static readonly string ContentsArg = "contents";
         internal static readonly string FileNamesArg = "filenames";
-        internal static readonly string MatchPathsArg = "nomatchpaths";
+        internal static readonly string NoMatchPathsArg = "nomatchpaths";
         internal static readonly string LineNumbersArg = "lines";
         internal static readonly string PathArg = "path";
         internal static readonly string ResultPathArg = "result";

@@ -109,7 +109,7 @@ namespace BuildsKeyWordSearchTool
             }
             // Runs even after a failure so that anything partly extracted is still scanned for
             // nested packs.
-            BuildsKeyWordSearchToolApp.Current.SearchController.GetNewPackTypes(outputPath);
+            BuildsKeyWordSearchToolApp.Current.SearchController.QueuePackFiles(outputPath);
         }
     }
 }

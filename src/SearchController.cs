@@ -24,7 +24,7 @@ namespace BuildsKeyWordSearchTool
         List<SearcherThread> _searcherThreads;
         List<ResultsClass> _results;
         SearchCriteriaClass _criteria;
-        List<String> _packFiles = new List<String> { ".rpf", ".clip", ".zip" };
+        List<String> _packExtensions = new List<String> { ".rpf", ".clip", ".zip" };
 
         int _totalExtractJobs = 0;
         int _totalFiles = 0;
@@ -42,7 +42,7 @@ namespace BuildsKeyWordSearchTool
             if (!BuildsKeyWordSearchToolApp.Current.CommandOpts.ExtractClips)
             {
                 LogController.WriteInfo("Removing Clip from valid extraction types", true);
-                _packFiles.Remove(".clip");
+                _packExtensions.Remove(".clip");
             }
         }
 
@@ -60,8 +60,8 @@ namespace BuildsKeyWordSearchTool
 
             // A continue or end block assumes extraction already happened in an earlier block, so
             // RunSearch skips straight to searching the temp_extract output.
-            int extracted = BuildsKeyWordSearchToolApp.Current.CommandOpts.IsContinueBlock || BuildsKeyWordSearchToolApp.Current.CommandOpts.IsEndBlock ? 1 : 0;
-            RunSearch(extracted == 1);
+            bool isExtracted = BuildsKeyWordSearchToolApp.Current.CommandOpts.IsContinueBlock || BuildsKeyWordSearchToolApp.Current.CommandOpts.IsEndBlock;
+            RunSearch(isExtracted);
 
             if (BuildsKeyWordSearchToolApp.Current.CommandOpts.SearchContents)
             {
@@ -118,7 +118,7 @@ namespace BuildsKeyWordSearchTool
                 if (!CheckIfExcluded(file.ToLower()))
                 {
                     //check if we are currently extracted, we don't want these files in that case
-                    bool isPackFile = _packFiles.Any(f => file.EndsWith(f));
+                    bool isPackFile = _packExtensions.Any(f => file.EndsWith(f));
                     // Pack files found inside the extracted tree are skipped on the second pass,
                     // so each pass extracts only one level.
                     if (isExtracted && isPackFile)
@@ -192,18 +192,18 @@ namespace BuildsKeyWordSearchTool
                     Statuses = _extractionThreads.Select(e => e.Extractor.CurState == ExtractState.WORKING).ToList();
                 }
                 bool Result = Statuses.Any(w => w == true);
-                int NumberOfTheads = 0;
+                int NumberOfThreads = 0;
 
                 foreach (bool b in Statuses)
                 {
                     if (b)
                     {
-                        NumberOfTheads++;
+                        NumberOfThreads++;
                     }
                 }
                 // Pending jobs shown as queued plus active, for example 4 queued and 2 working out
                 // of 10 reads "Jobs 6/10".
-                Console.Write($"\rActive Extracting Threads {NumberOfTheads}/{_extractionThreads.Count} Jobs {_extractJobs.Count + NumberOfTheads}/{_totalExtractJobs}     ");
+                Console.Write($"\rActive Extracting Threads {NumberOfThreads}/{_extractionThreads.Count} Jobs {_extractJobs.Count + NumberOfThreads}/{_totalExtractJobs}     ");
 
                 if (!Result)
                 {
@@ -282,12 +282,12 @@ namespace BuildsKeyWordSearchTool
             {
                 var Statuses = _searcherThreads.Select(e => e.Searcher.CurState == SearchState.WORKING).ToList();
                 bool Result = Statuses.Any(w => w == true);
-                int NumberOfTheads = 0;
+                int NumberOfThreads = 0;
                 foreach (bool b in Statuses)
                 {
                     if (b)
                     {
-                        NumberOfTheads++;
+                        NumberOfThreads++;
                     }
                 }
                 if (!Result)
@@ -297,10 +297,10 @@ namespace BuildsKeyWordSearchTool
                         st.Searcher.IsComplete = true;
                     }
                     //finished writing so clear it and exit the loop
-                    Console.Write($"\rActive Searcher Threads {NumberOfTheads}/{_searcherThreads.Count} Jobs {_searchJobs.Count}/{totalJobSize}     ");
+                    Console.Write($"\rActive Searcher Threads {NumberOfThreads}/{_searcherThreads.Count} Jobs {_searchJobs.Count}/{totalJobSize}     ");
                     break;
                 }
-                Console.Write($"\rActive Searcher Threads {NumberOfTheads}/{_searcherThreads.Count} Jobs {_searchJobs.Count}/{totalJobSize}     ");
+                Console.Write($"\rActive Searcher Threads {NumberOfThreads}/{_searcherThreads.Count} Jobs {_searchJobs.Count}/{totalJobSize}     ");
                 Thread.Sleep(500);
             }
 
@@ -315,14 +315,12 @@ namespace BuildsKeyWordSearchTool
 
         private bool CheckIfExcluded(string file)
         {
-            List<string> exclusions = _criteria.ExtensionExclusions;
-
             // The entries in Exclusions are matched as substrings anywhere in the path, and the
             // entries in ExtensionExclusions only as suffixes. Both comparisons ignore case.
             if (_criteria.Exclusions.Any(s => file.ToLower().Contains(s.ToLower())))
                 return true;
 
-            if (exclusions.Any(s => file.ToLower().EndsWith(s.ToLower())))
+            if (_criteria.ExtensionExclusions.Any(s => file.ToLower().EndsWith(s.ToLower())))
                 return true;
 
             return false;
@@ -384,7 +382,6 @@ namespace BuildsKeyWordSearchTool
             LogController.WriteInfo("Searching Filenames", true);
 
             // Keywords are lower-cased at load time, and the file name is lowered to match.
-            string searchPrefix = Path.Combine(BuildsKeyWordSearchToolApp.Current.CommandOpts.Paths, "temp_extract");
 
             foreach (string file in allfiles)
             {
@@ -503,11 +500,11 @@ namespace BuildsKeyWordSearchTool
         {
             PackType currentPackType = PackType.NULL;
 
-            foreach (string packFile in _packFiles)
+            foreach (string packExtension in _packExtensions)
             {
-                if (filename.EndsWith(packFile))
+                if (filename.EndsWith(packExtension))
                 {
-                    currentPackType = (PackType)Enum.Parse(typeof(PackType), packFile.TrimStart('.').ToUpper());
+                    currentPackType = (PackType)Enum.Parse(typeof(PackType), packExtension.TrimStart('.').ToUpper());
                     break;
                 }
             }
@@ -518,7 +515,7 @@ namespace BuildsKeyWordSearchTool
         /// Queues extraction jobs for all the packfiles in the given folder, if it exists
         /// </summary>
         /// <param name="directory"></param>
-        internal void GetNewPackTypes(string directory)
+        internal void QueuePackFiles(string directory)
         {
             if (!Directory.Exists(directory))
                 return;
@@ -528,7 +525,7 @@ namespace BuildsKeyWordSearchTool
             {
                 if (!CheckIfExcluded(file.ToLower()))
                 {
-                    if (_packFiles.Any(f => file.EndsWith(f)))
+                    if (_packExtensions.Any(f => file.EndsWith(f)))
                     {
                         ProcessExtractFile(file);
                         continue;
