@@ -161,10 +161,10 @@ namespace BuildsKeyWordSearchTool
         [STAThread]
         static int Main(string[] args)
         {
-            BuildsKeyWordSearchToolApp test = new BuildsKeyWordSearchToolApp();
+            BuildsKeyWordSearchToolApp app = new BuildsKeyWordSearchToolApp();
             // Set before Run so that console output is white from the very start.
             Console.ForegroundColor = ConsoleColor.White;
-            return test.Run(args);
+            return app.Run(args);
         }
         #endregion Main
 

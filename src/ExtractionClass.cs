@@ -55,39 +55,39 @@ namespace BuildsKeyWordSearchTool
             string fileName = Path.GetFileName(path);
             // Nested archives already inside a temp_extract folder extract next to themselves, so
             // only the first level adds the temp_extract folder.
-            string extractType = (parentPath.Contains("temp_extract")) ? "" : "temp_extract/";
+            string extractFolder = (parentPath.Contains("temp_extract")) ? "" : "temp_extract/";
             // The time prefix (for example "14-05-09_data.rpf/") keeps repeated extractions apart;
             // SuppressFilePath later masks it as "..._".
-            string outputPath =  Path.Combine(parentPath, extractType + DateTime.UtcNow.ToString("HH-mm-ss") + "_" + fileName + "/").Replace('\\', '/');
+            string outputPath =  Path.Combine(parentPath, extractFolder + DateTime.UtcNow.ToString("HH-mm-ss") + "_" + fileName + "/").Replace('\\', '/');
             string extractorPath = "";
-            string workingProcess = "";
+            string arguments = "";
 
             switch (curJob.type)
             {
                 case PackType.RPF:
                     extractorPath = _rpfExtractor;
-                    workingProcess = "--output \"" + outputPath + "\" --overwrite \"" + path.Replace('/', '\\') + "\"";
+                    arguments = "--output \"" + outputPath + "\" --overwrite \"" + path.Replace('/', '\\') + "\"";
                     break;
                 case PackType.ZIP:
                     extractorPath = _zipExtractor;
-                    workingProcess = "--outputdir \"" + outputPath + "\" \"" + path.Replace('/', '\\') + "\"";
+                    arguments = "--outputdir \"" + outputPath + "\" \"" + path.Replace('/', '\\') + "\"";
                     break;
                 case PackType.CLIP:
                     extractorPath = _clipExtractor;
                     // Clip extraction gets no output folder, yet outputPath is still passed on for
                     // rescanning below.
-                    workingProcess = "-clip \"" + path.Replace('/', '\\') + "\"";
+                    arguments = "-clip \"" + path.Replace('/', '\\') + "\"";
                     break;
             }
 
             bool failed = false;
             if (!string.IsNullOrEmpty(extractorPath))
             {
-                ProcessStartInfo processor = new ProcessStartInfo(extractorPath, workingProcess);
+                ProcessStartInfo startInfo = new ProcessStartInfo(extractorPath, arguments);
                 Process proc = new Process();
-                processor.UseShellExecute = false;
-                processor.CreateNoWindow = true;
-                proc.StartInfo = processor;
+                startInfo.UseShellExecute = false;
+                startInfo.CreateNoWindow = true;
+                proc.StartInfo = startInfo;
                 proc.EnableRaisingEvents = true;
                 try
                 {
