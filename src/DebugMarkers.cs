@@ -33,15 +33,15 @@ namespace BuildsKeyWordSearchTool
         {
             if (File.Exists(file))
             {
-                var exclusionClasses = new DebugMarkers();
+                var debugMarkers = new DebugMarkers();
                 var serializer = new XmlSerializer(typeof(DebugMarkers));
                 using (var rdr = XmlReader.Create(file))
                 {
                     // A root element that does not match throws from Deserialize instead of
                     // returning null.
-                    exclusionClasses = serializer.Deserialize(rdr) as DebugMarkers;
+                    debugMarkers = serializer.Deserialize(rdr) as DebugMarkers;
                 }
-                return exclusionClasses;
+                return debugMarkers;
             }
 
             return new DebugMarkers();

@@ -13,9 +13,8 @@ namespace BuildsKeyWordSearchTool
         internal static string SuppressFilePath(string filePath)
         {
             var supressionString = Path.Combine(BuildsKeyWordSearchToolApp.Current.CommandOpts.Paths, "temp_extract").Replace('\\','/');
-            var newstring = (BuildsKeyWordSearchToolApp.Current.CommandOpts.NoSupressExtractionPath) ? filePath : Regex.Replace(filePath, Regex.Escape(supressionString), "root...");
-            var newostring = Regex.Replace(newstring, @"\/[0-9]{2}-[0-9]{2}-[0-9]{2}_", "/..._");
-            return newostring;
+            var rootSuppressed = (BuildsKeyWordSearchToolApp.Current.CommandOpts.NoSupressExtractionPath) ? filePath : Regex.Replace(filePath, Regex.Escape(supressionString), "root...");
+            return Regex.Replace(rootSuppressed, @"\/[0-9]{2}-[0-9]{2}-[0-9]{2}_", "/..._");
         }
     }
 }

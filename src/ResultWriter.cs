@@ -34,10 +34,10 @@ namespace BuildsKeyWordSearchTool
             float counter = 1;
             float totalResults = newResults.Count;
             var ResultsPath = BuildsKeyWordSearchToolApp.Current.CommandOpts.ResultsPath;
-            var format = (resultType == ResultType.FILENAME) ? "_filename.txt" :
+            var fileSuffix = (resultType == ResultType.FILENAME) ? "_filename.txt" :
                 (resultType == ResultType.CONTENT) ?  "_content.txt" :
                 "_resourcelist.txt";
-            var textPath = ResultsPath + format;
+            var textPath = ResultsPath + fileSuffix;
 
             // ResultsPath may hold subfolders, so its parent folder is created before writing.
             var directory = Path.GetDirectoryName(Path.Combine(_executableDir, "results\\" + textPath));
@@ -81,16 +81,13 @@ namespace BuildsKeyWordSearchTool
                     // 25 '-'.
                     float percent = (counter / totalResults) * 100 / 2;
                     string progressBar = (percent > 0) ? new string('#', (int)percent) : "";
-                    string progressBar2 = (percent < 50) ? new string('-', 50 - ((int)percent)) : "";
-                    Console.Write("\r" + progressBar + progressBar2 + "   ");
+                    string remainingBar = (percent < 50) ? new string('-', 50 - ((int)percent)) : "";
+                    Console.Write("\r" + progressBar + remainingBar + "   ");
                     counter++;
                 }
                 if (newResults.Count == 0)
                 {
-                    sw.WriteLine(string.Format("No Hits Found in {0} files!", new object[]
-                    {
-                        fileCount
-                    }));
+                    sw.WriteLine(string.Format("No Hits Found in {0} files!", fileCount));
                 }
             }
             Console.Write("\n");

@@ -32,13 +32,13 @@ namespace BuildsKeyWordSearchTool
         {
             if (File.Exists(file))
             {
-                var myClss = new StringExclusionDefinitions();
+                var exclusionDefinitions = new StringExclusionDefinitions();
                 var serializer = new XmlSerializer(typeof(StringExclusionDefinitions));
                 using (var rdr = XmlReader.Create(file))
                 {
-                    myClss = serializer.Deserialize(rdr) as StringExclusionDefinitions;
+                    exclusionDefinitions = serializer.Deserialize(rdr) as StringExclusionDefinitions;
                 }
-                return myClss;
+                return exclusionDefinitions;
             }
 
             return new StringExclusionDefinitions();
