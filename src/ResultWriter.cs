@@ -119,12 +119,12 @@ namespace BuildsKeyWordSearchTool
             int stringOffset = 20;
             foreach(var keyword in keywords)
             {
-                int j = 0, max = 0;
+                int j = 0, hitCount = 0;
                 while (true)
                 {
-                    max++;
+                    hitCount++;
                     // Caps each keyword at 50 hits so that very long lines stay bounded.
-                    if(max > 50)
+                    if(hitCount > 50)
                     {
                         newString += "OVER 50 HITS...";
                         break;

@@ -52,7 +52,7 @@ namespace BuildsKeyWordSearchTool
             get { return _srcExtensions; }
         }
 
-        internal DebugMarkers DebugStartMarkers { get; set; }
+        internal DebugMarkers DebugBlockMarkers { get; set; }
 
         internal List<string> DebugLineMarkers { get; set; }
 
@@ -109,7 +109,7 @@ namespace BuildsKeyWordSearchTool
 
         private void LoadDebugMarkersFile()
         {
-            DebugStartMarkers = DebugMarkersParser.ParseXml(_debugMarkersFile);
+            DebugBlockMarkers = DebugMarkersParser.ParseXml(_debugMarkersFile);
         }
 
         private void LoadStringExclusionFile()

@@ -43,7 +43,7 @@ namespace BuildsKeyWordSearchTool
             List<ResultsClass> results = new List<ResultsClass>();
             // Debug blocks and debug lines are skipped only in source files.
             bool isSource = criteria.SrcExtensions.Contains(Path.GetExtension(curJob.filename));
-            List<DebugMarker> debugMarkers = criteria.DebugStartMarkers.FileDebugMarkers ?? new List<DebugMarker>();
+            List<DebugMarker> debugMarkers = criteria.DebugBlockMarkers.FileDebugMarkers ?? new List<DebugMarker>();
             List<StringExclusion> stringExclusions = criteria.StringExclusions.StringExclusions ?? new List<StringExclusion>();
             // Each keyword's exclusion strings, lower-cased once for the whole file.
             Dictionary<string, List<string>> keywordExclusions = criteria.Keywords.Distinct().ToDictionary(k => k,
