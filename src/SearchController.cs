@@ -382,7 +382,6 @@ namespace BuildsKeyWordSearchTool
             LogController.WriteInfo("Searching Filenames", true);
 
             // Keywords are lower-cased at load time, and the file name is lowered to match.
-
             foreach (string file in allfiles)
             {
                 string suppressedFile = FileUtilities.SuppressFilePath(file).ToLower();
